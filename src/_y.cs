@@ -249,7 +249,7 @@ namespace _m {
                 //last one
                 if ((cur_pageno == totalpages) && (cur_pageno > 1))
                 {
-                    seoLink.Append(string.Format("<link rel=\"prev\" href=\"{0}\" >", orgUrl + "?page=" + (cur_pageno - 1).ToString()));
+                    seoLink.Append(string.Format("<link rel=\"prev\" href=\"{0}\" >", cur_pageno == 2 ? orgUrl : orgUrl + "?page=" + (cur_pageno - 1).ToString()));
                 }
 
                 //first one
