@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using System.Web;
 using _m;
 using Xunit;
@@ -51,7 +49,7 @@ public class HostedTests : IClassFixture<Site>
 
     private Reply Run(Func<string> job, string page = "default.aspx", string userAgent = Chrome, string atype = null)
     {
-        return site.Host.Run(page, "", userAgent, atype, job);
+        return site.Host.Run(page, userAgent, atype, job);
     }
 
     [Fact]
@@ -177,7 +175,7 @@ public class HostedTests : IClassFixture<Site>
     [Fact]
     public void RedirectAndCacheAnswers()
     {
-        Reply moved = Run(() => { _WebPage.MovedPermanently("/new-place"); return "went on"; });
+        Reply moved = Run(() => { _WebPage.MovedPermanently("/new-place"); return null; });
         Assert.Equal(301, moved.Status);
         Assert.Equal("/new-place", moved.Headers["Location"]);
         Reply notModified = Run(() => { _WebPage.NotModified(); return null; });

@@ -58,9 +58,9 @@ public class SiteHost : MarshalByRefObject
         return null;
     }
 
-    public Reply Run(string page, string query, string userAgent, string atype, Func<string> job)
+    public Reply Run(string page, string userAgent, string atype, Func<string> job)
     {
-        Request request = new Request(page, query, userAgent);
+        Request request = new Request(page, userAgent);
         HttpContext context = new HttpContext(request);
         SessionStateItemCollection items = new SessionStateItemCollection();
         if (atype != null)
@@ -94,8 +94,8 @@ public class SiteHost : MarshalByRefObject
         public Dictionary<string, string> Headers = new Dictionary<string, string>();
         public MemoryStream Body = new MemoryStream();
 
-        public Request(string page, string query, string userAgent)
-            : base(page, query, TextWriter.Null)
+        public Request(string page, string userAgent)
+            : base(page, "", TextWriter.Null)
         {
             _userAgent = userAgent;
         }
