@@ -150,6 +150,10 @@ namespace _m
            // Page count rounds up: 45 items at 10 per page give 4.5, so 5 pages. A per-page value
            // of zero makes the decimal division throw.
            int pageCount = Convert.ToInt32(Math.Ceiling(Convert.ToDecimal(totalCount) / recPerPage));
+           // A page past the end, such as an old link after items were removed, gets the last
+           // page's links.
+           if (pageno > pageCount)
+               pageno = pageCount;
 
 
            int minPageNo = 1;
@@ -161,9 +165,10 @@ namespace _m
                    firsLinks.Add("first:" + 1.ToString());
                }
                // Centres the window two pages before the current one: page 7 starts the window at
-               // 5, and the previous link points to 4.
+               // 5, and the previous link points to 4. A window that starts at page 1 has no
+               // previous link.
                minPageNo = pageno - 2;
-               if (minPageNo > 0)
+               if (minPageNo > 1)
                {
                    firsLinks.Add("previous:" + (minPageNo - 1).ToString());
                }

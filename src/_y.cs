@@ -28,11 +28,12 @@ namespace _m {
         /// </summary>
         public static string GetData(string url)
         {
+            WebResponse myWebResponse = null;
             try
             {
                 WebRequest myWebRequest = WebRequest.Create(url);
                 myWebRequest.Timeout = 25000;
-                WebResponse myWebResponse = myWebRequest.GetResponse();
+                myWebResponse = myWebRequest.GetResponse();
                 // The text is decoded as UTF-8 unless the stream has a byte order mark. Any
                 // charset in the response headers is ignored.
                 StreamReader sr = new StreamReader(myWebResponse.GetResponseStream());
@@ -42,16 +43,19 @@ namespace _m {
             }
             catch (Exception e)
             {
+                if (myWebResponse != null)
+                    myWebResponse.Close();
                 return "error:" + e.Message;
             }
         }
         /// <summary>
-        /// Returns null on any failure. On success the image may still depend on the response
-        /// stream it was read from.
+        /// Returns null on any failure. On success the image is read from a copy of the response
+        /// in memory, so it does not depend on the closed response stream.
         /// </summary>
         public static System.Drawing.Image DownloadImageFromUrl(string imageUrl)
         {
             System.Drawing.Image image = null;
+            System.Net.WebResponse webResponse = null;
 
             try
             {
@@ -59,9 +63,10 @@ namespace _m {
                 webRequest.AllowWriteStreamBuffering = true;
                 webRequest.Timeout = 30000;
 
-                System.Net.WebResponse webResponse = webRequest.GetResponse();
+                webResponse = webRequest.GetResponse();
 
-                System.IO.Stream stream = webResponse.GetResponseStream();
+                System.IO.Stream stream = new System.IO.MemoryStream();
+                webResponse.GetResponseStream().CopyTo(stream);
 
                 image = System.Drawing.Image.FromStream(stream);
 
@@ -69,6 +74,8 @@ namespace _m {
             }
             catch (Exception ex)
             {
+                if (webResponse != null)
+                    webResponse.Close();
                 return null;
             }
 
@@ -122,9 +129,11 @@ namespace _m {
         {
             string r = "";
             string bccemail = _a._Config.EmailAddressForCopyMail.Trim();
+            // The attachments are disposed at the end, which closes their files. Mono's
+            // MailMessage.Dispose does not do that, so the collection is disposed itself.
+            System.Net.Mail.MailMessage email_Message = new System.Net.Mail.MailMessage();
             try
             {
-                System.Net.Mail.MailMessage email_Message = new System.Net.Mail.MailMessage();
                 email_Message.From = new System.Net.Mail.MailAddress(sFromEmail);
                 foreach (string address in sToEmail.Split(';'))
                 {
@@ -154,6 +163,10 @@ namespace _m {
             catch (Exception ex)
             {
                 r = "failed:" + ex.Message;
+            }
+            finally
+            {
+                email_Message.Attachments.Dispose();
             }
 
             return r;
@@ -217,9 +230,9 @@ namespace _m {
         public static string MakeSeoUrl(string url)
         {
             // Spaces become a six-zero marker before the non-alphanumeric characters are removed,
-            // then each marker becomes a hyphen: "Red Car!" gives "red-car". Runs of zeros that
-            // are really in the text also turn into hyphens.
-            return Regex.Replace(url.Replace(" ", "000000"), "[^a-zA-Z0-9]+", "", RegexOptions.Compiled).Replace("000000", "-").Replace("--", "-").Replace("---", "-").ToLower();
+            // then each run of markers becomes one hyphen: "Red Car!" gives "red-car". Runs of
+            // zeros that are really in the text also turn into hyphens.
+            return Regex.Replace(Regex.Replace(url.Replace(" ", "000000"), "[^a-zA-Z0-9]+", "", RegexOptions.Compiled).Replace("000000", "-"), "-+", "-").ToLower();
         }
 
         /// <summary>
@@ -306,8 +319,8 @@ namespace _m {
             if (System.Web.HttpContext.Current.Session["atype"] != null)
             {
                 // Only "user" and "agent" sessions get a 404, as do requests with no account type
-                // at all. Other types fall into the empty branch. The status is only set, and the
-                // request goes on running.
+                // at all. Other types fall into the empty branch. A 404 also ends the response, so
+                // the page is not sent.
                 if ((System.Web.HttpContext.Current.Session["atype"].ToString() != "user") &&
                     (System.Web.HttpContext.Current.Session["atype"].ToString() != "agent"))
                 {
@@ -315,11 +328,13 @@ namespace _m {
                 else
                 {
                     System.Web.HttpContext.Current.Response.StatusCode = 404;
+                    System.Web.HttpContext.Current.Response.End();
                 }
             }
             else
             {
                 System.Web.HttpContext.Current.Response.StatusCode = 404;
+                System.Web.HttpContext.Current.Response.End();
             }
         }
 
@@ -932,9 +947,12 @@ namespace _m {
                     valid = true;
                 }
             }
-            // A failed check only sets 404 and does not end the response.
+            // A failed check sets 404 and ends the response, so the page is not sent.
             if (!valid)
+            {
                 System.Web.HttpContext.Current.Response.StatusCode = 404;
+                System.Web.HttpContext.Current.Response.End();
+            }
         }
         public static string XmlLastModified(string xmldata)
         {

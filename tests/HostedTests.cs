@@ -22,6 +22,9 @@ public class Site : IDisposable
             + "<item page=\"it's\"><title><![CDATA[Quote]]></title><keywords>plain</keywords><description/></item></items>");
         SiteHost.WriteFile(Folder, "app_data/modules/user.xml",
             "<project><modules><module href=\"/Account\"><links href=\"/orders\"/></module></modules></project>");
+        foreach (string page in new[] { "account.aspx", "orders.aspx", "admin.aspx" })
+            SiteHost.WriteFile(Folder, page, "<% _m._WebPage.ValidRequestForUsr(\"user\"); %>page");
+        SiteHost.WriteFile(Folder, "staff.aspx", "<% Session[\"atype\"] = Request.QueryString[\"atype\"]; _m._WebPage.NotForUser(); %>page");
         SiteHost.WriteFile(Folder, "app_data/static/ads/300.txt", "ad");
         SiteHost.WriteFile(Folder, "app_data/static/xml/menu.xml", "<menu/>");
         SiteHost.WriteFile(Folder, "app_data/static/html/about.html", "<p>about</p>");
@@ -61,14 +64,17 @@ public class HostedTests : IClassFixture<Site>
     [Fact]
     public void AccessChecks()
     {
-        Assert.Equal(404, Run(() => { _WebPage.NotForUser(); return null; }, atype: "user").Status);
-        Assert.Equal(200, Run(() => { _WebPage.NotForUser(); return null; }, atype: "admin").Status);
-        Assert.Equal(404, Run(() => { _WebPage.NotForUser(); return null; }).Status);
+        Reply user = site.Host.Page("staff.aspx", "atype=user");
+        Assert.Equal(404, user.Status);
+        Assert.DoesNotContain("page", user.Text);
+        Assert.Equal("page", site.Host.Page("staff.aspx", "atype=admin").Text);
+        Assert.Equal(404, site.Host.Page("staff.aspx", "").Status);
 
-        Func<string> check = () => { _WebPage.ValidRequestForUsr("user"); return null; };
-        Assert.Equal(200, Run(check, "account/edit.aspx").Status);
-        Assert.Equal(200, Run(check, "orders/list.aspx").Status);
-        Assert.Equal(404, Run(check, "admin/edit.aspx").Status);
+        Assert.Equal(200, site.Host.Page("account.aspx", "").Status);
+        Assert.Equal("page", site.Host.Page("orders.aspx", "").Text);
+        Reply refused = site.Host.Page("admin.aspx", "");
+        Assert.Equal(404, refused.Status);
+        Assert.DoesNotContain("page", refused.Text);
     }
 
     [Fact]

@@ -96,6 +96,7 @@ public class ServerTests
 
             Assert.Equal("sent", _WebPage.SendMailAttachMent("a@x.test;b@x.test;", "from@x.test", "Report",
                 "<p>See <b>this</b></p>", new[] { attachment, "" }, "sent"));
+            File.Open(attachment, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             Assert.Equal("ok", _WebPage.SendMessage("c@x.test", "from@x.test", "Hello", "<p>hi</p>", "ok"));
             Assert.StartsWith("failed:", _WebPage.SendMessage("c@x.test", "not an address", "Hello", "<p>hi</p>", "ok"));
 

@@ -60,7 +60,7 @@ public class SiteHost : MarshalByRefObject
 
     public Reply Run(string page, string userAgent, string atype, Func<string> job)
     {
-        Request request = new Request(page, userAgent);
+        Request request = new Request(page, "", userAgent);
         HttpContext context = new HttpContext(request);
         SessionStateItemCollection items = new SessionStateItemCollection();
         if (atype != null)
@@ -88,16 +88,39 @@ public class SiteHost : MarshalByRefObject
         return reply;
     }
 
+    /// <summary>
+    /// Runs a page of the site through the whole ASP.NET pipeline, as a server does.
+    /// </summary>
+    public Reply Page(string page, string query)
+    {
+        Request request = new Request(page, query, null);
+        HttpRuntime.ProcessRequest(request);
+        request.Done.WaitOne();
+        return new Reply { Status = request.Status, Headers = request.Headers, Body = request.Body.ToArray() };
+    }
+
     private class Request : SimpleWorkerRequest
     {
         private string _userAgent;
         public Dictionary<string, string> Headers = new Dictionary<string, string>();
         public MemoryStream Body = new MemoryStream();
+        public int Status;
+        public System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
 
-        public Request(string page, string userAgent)
-            : base(page, "", TextWriter.Null)
+        public Request(string page, string query, string userAgent)
+            : base(page, query, TextWriter.Null)
         {
             _userAgent = userAgent;
+        }
+
+        public override void SendStatus(int statusCode, string statusDescription)
+        {
+            Status = statusCode;
+        }
+
+        public override void EndOfRequest()
+        {
+            Done.Set();
         }
 
         public override string GetKnownRequestHeader(int index)

@@ -45,6 +45,10 @@ public class StringsTests
         Assert.Equal(new[] { "first:1", "previous:7", "middle:8", "middle:9", "middle:10" },
             _Strings.PagingLinksAll(100, 10, 10, 5));
         Assert.Equal(new[] { "middle:1" }, _Strings.PagingLinksAll(5, 10, 1, 5));
+        Assert.Equal(new[] { "middle:1", "middle:2", "middle:3", "middle:4", "next:5", "last:10" },
+            _Strings.PagingLinksAll(100, 10, 3, 4));
+        Assert.Equal(new[] { "first:1", "previous:7", "middle:8", "middle:9", "middle:10" },
+            _Strings.PagingLinksAll(100, 10, 20, 5));
 
         Assert.Equal(new[] { "next:2" }, _Strings.PagingLinksNP(100, 10, 1));
         Assert.Equal(new[] { "previous:4", "next:6" }, _Strings.PagingLinksNP(100, 10, 5));
