@@ -50,9 +50,9 @@ public class HostedTests : IClassFixture<Site>
         this.site = site;
     }
 
-    private Reply Run(Func<string> job, string page = "default.aspx", string userAgent = Chrome, string atype = null)
+    private Reply Run(Func<string> job, string page = "default.aspx", string userAgent = Chrome)
     {
-        return site.Host.Run(page, userAgent, atype, job);
+        return site.Host.Run(page, userAgent, job);
     }
 
     [Fact]

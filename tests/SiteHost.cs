@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Web;
 using System.Web.Hosting;
-using System.Web.SessionState;
 
 /// <summary>
 /// What one request inside the test site gave: the job's own result, then the response.
@@ -58,16 +57,10 @@ public class SiteHost : MarshalByRefObject
         return null;
     }
 
-    public Reply Run(string page, string userAgent, string atype, Func<string> job)
+    public Reply Run(string page, string userAgent, Func<string> job)
     {
         Request request = new Request(page, "", userAgent);
         HttpContext context = new HttpContext(request);
-        SessionStateItemCollection items = new SessionStateItemCollection();
-        if (atype != null)
-            items["atype"] = atype;
-        HttpSessionStateContainer session = new HttpSessionStateContainer("s", items,
-            new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-        SessionStateUtility.AddHttpSessionStateToContext(context, session);
         HttpContext.Current = context;
         Reply reply = new Reply();
         try
