@@ -91,7 +91,7 @@ namespace _m
 
        public static string UTF8(string data)
        {
-           string genrateUTF8 = string.Empty;
+           string generatedUTF8 = string.Empty;
 
 
 
@@ -101,14 +101,14 @@ namespace _m
            string _utf8 = System.Text.Encoding.UTF8.GetString(b);
            if (!_utf8.Contains("�"))
            {
-               genrateUTF8 = _utf8;
+               generatedUTF8 = _utf8;
            }
            else
            {
-               genrateUTF8 = data;
+               generatedUTF8 = data;
            }
 
-           return genrateUTF8;
+           return generatedUTF8;
        }
 
 
@@ -143,7 +143,7 @@ namespace _m
            int pageno = _pageno;
 
            List<string> links = new List<string>();
-           List<string> firsLinks = new List<string>();
+           List<string> firstLinks = new List<string>();
            List<string> middleLinks = new List<string>();
            List<string> lastLinks = new List<string>();
 
@@ -162,7 +162,7 @@ namespace _m
            {
                if (pageno > 4)
                {
-                   firsLinks.Add("first:" + 1.ToString());
+                   firstLinks.Add("first:" + 1.ToString());
                }
                // Centres the window two pages before the current one: page 7 starts the window at
                // 5, and the previous link points to 4. A window that starts at page 1 has no
@@ -170,7 +170,7 @@ namespace _m
                minPageNo = pageno - 2;
                if (minPageNo > 1)
                {
-                   firsLinks.Add("previous:" + (minPageNo - 1).ToString());
+                   firstLinks.Add("previous:" + (minPageNo - 1).ToString());
                }
 
            }
@@ -213,7 +213,7 @@ namespace _m
 
            // Output order is always the first/previous links, then the numbered pages, then the
            // next/last links. Each entry has the form "kind:page".
-           foreach (string str in firsLinks)
+           foreach (string str in firstLinks)
            {
                links.Add(str);
            }

@@ -175,9 +175,9 @@ namespace _m {
 
         #region "screen"
 
-        public static System.Drawing.Bitmap GetPageImage(string fullurl, int pagewidth, int pageheigth, int imgwidth, int imgheight)
+        public static System.Drawing.Bitmap GetPageImage(string fullurl, int pagewidth, int pageheight, int imgwidth, int imgheight)
         {
-            System.Drawing.Bitmap _Image = WebsiteThumbnail.WebsiteThumbnailImageGenerator.GetWebSiteThumbnail(fullurl, pagewidth, pageheigth, imgwidth, imgheight);
+            System.Drawing.Bitmap _Image = WebsiteThumbnail.WebsiteThumbnailImageGenerator.GetWebSiteThumbnail(fullurl, pagewidth, pageheight, imgwidth, imgheight);
             return _Image;
         }
 
@@ -292,9 +292,9 @@ namespace _m {
             int totalpages = 0;
             try
             {
-                XDocument xmleelements = XDocument.Parse(xmldata);
+                XDocument xmlDocument = XDocument.Parse(xmldata);
                 // The root must be "items". A missing root throws, and that also ends in 0 pages.
-                int totalrecords = (from node in xmleelements.Element("items").Elements("item") select node).Count();
+                int totalrecords = (from node in xmlDocument.Element("items").Elements("item") select node).Count();
                 if (totalrecords > 0)
                     totalpages = Convert.ToInt32(Math.Ceiling(Convert.ToDecimal(totalrecords) / resultperpage));
                 else
@@ -561,11 +561,11 @@ namespace _m {
         {
             bool valid = false;
             //check escape files
-            foreach (string _var in Escapes)
+            foreach (string escape in Escapes)
             {
                 // The match is a case-insensitive prefix test. Any prefix that matches returns
                 // true.
-                if (url.ToLower().StartsWith(_var.ToLower()))
+                if (url.ToLower().StartsWith(escape.ToLower()))
                 {
                     return true;
                 }
@@ -700,11 +700,11 @@ namespace _m {
             System.Web.HttpContext.Current.Response.ContentType = "text/css";
             System.Web.HttpContext.Current.Response.AppendHeader("Content-Encoding", "gzip");
             // 1 year cache policy
-            DateTime onehourexpiry = DateTime.Now.AddYears(1);
-            System.Web.HttpContext.Current.Response.Cache.SetExpires(onehourexpiry);
+            DateTime oneyearexpiry = DateTime.Now.AddYears(1);
+            System.Web.HttpContext.Current.Response.Cache.SetExpires(oneyearexpiry);
             // The max-age here is built from a file-time tick count (100 ns units since 1601), not
             // from the one-year gap, so it comes out far larger than the Expires date set above.
-            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(onehourexpiry.ToFileTime()));
+            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(oneyearexpiry.ToFileTime()));
             System.Web.HttpContext.Current.Response.Cache.SetCacheability(System.Web.HttpCacheability.Public);
             // The configured date must parse, or this line throws after the gzip body has already
             // been written.
@@ -782,9 +782,9 @@ namespace _m {
             System.Web.HttpContext.Current.Response.ContentType = "text/css";
             System.Web.HttpContext.Current.Response.AppendHeader("Content-Encoding", "gzip");
             // 1 year cache policy
-            DateTime onehourexpiry = DateTime.Now.AddYears(1);
-            System.Web.HttpContext.Current.Response.Cache.SetExpires(onehourexpiry);
-            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(onehourexpiry.ToFileTime()));
+            DateTime oneyearexpiry = DateTime.Now.AddYears(1);
+            System.Web.HttpContext.Current.Response.Cache.SetExpires(oneyearexpiry);
+            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(oneyearexpiry.ToFileTime()));
             System.Web.HttpContext.Current.Response.Cache.SetCacheability(System.Web.HttpCacheability.Public);
             System.Web.HttpContext.Current.Response.Cache.SetLastModified(DateTime.Parse(_a._Config.LastUpdatedOn));
         }
@@ -848,9 +848,9 @@ namespace _m {
             System.Web.HttpContext.Current.Response.ContentType = "application/javascript";
             System.Web.HttpContext.Current.Response.AppendHeader("Content-Encoding", "gzip");
             // 1 year cache policy
-            DateTime onehourexpiry = DateTime.Now.AddYears(1);
-            System.Web.HttpContext.Current.Response.Cache.SetExpires(onehourexpiry);
-            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(onehourexpiry.ToFileTime()));
+            DateTime oneyearexpiry = DateTime.Now.AddYears(1);
+            System.Web.HttpContext.Current.Response.Cache.SetExpires(oneyearexpiry);
+            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(oneyearexpiry.ToFileTime()));
             System.Web.HttpContext.Current.Response.Cache.SetCacheability(System.Web.HttpCacheability.Public);
             System.Web.HttpContext.Current.Response.Cache.SetLastModified(DateTime.Parse(_a._Config.LastUpdatedOn));
         }
@@ -909,9 +909,9 @@ namespace _m {
             System.Web.HttpContext.Current.Response.ContentType = "application/javascript";
             System.Web.HttpContext.Current.Response.AppendHeader("Content-Encoding", "gzip");
             // 1 year cache policy
-            DateTime onehourexpiry = DateTime.Now.AddYears(1);
-            System.Web.HttpContext.Current.Response.Cache.SetExpires(onehourexpiry);
-            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(onehourexpiry.ToFileTime()));
+            DateTime oneyearexpiry = DateTime.Now.AddYears(1);
+            System.Web.HttpContext.Current.Response.Cache.SetExpires(oneyearexpiry);
+            System.Web.HttpContext.Current.Response.Cache.SetMaxAge(new TimeSpan(oneyearexpiry.ToFileTime()));
             System.Web.HttpContext.Current.Response.Cache.SetCacheability(System.Web.HttpCacheability.Public);
             System.Web.HttpContext.Current.Response.Cache.SetLastModified(DateTime.Parse(_a._Config.LastUpdatedOn));
         }
@@ -961,10 +961,10 @@ namespace _m {
             {
                 if (xmldata != "")
                 {
-                    XDocument xmleelements = XDocument.Parse(xmldata);
+                    XDocument xmlDocument = XDocument.Parse(xmldata);
                     // Returns the pageupdatedate text under the "items" root. Empty input or any
                     // parse failure gives an empty string.
-                    lastmodified = xmleelements.Element("items").Element("pageupdatedate").Value.ToString();
+                    lastmodified = xmlDocument.Element("items").Element("pageupdatedate").Value.ToString();
                 }
             }
             catch (Exception ex)
