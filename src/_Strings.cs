@@ -74,8 +74,7 @@ namespace _m
         }
        public static string RemoveSpecialChar(string str)
         {
-            str = System.Text.RegularExpressions.Regex.Replace(str, @"[^0-9a-zA-Z]+", "");
-            return str;
+            return System.Text.RegularExpressions.Regex.Replace(str, @"[^0-9a-zA-Z]+", "");
         }
 
        public static int SlashCount(string url)
@@ -230,11 +229,7 @@ namespace _m
 
        public static List<string> PagingLinksNP(int _totalCount, int _noOfRecordPerPage, int _pageno)
        {
-           int totalCount = _totalCount;
-           int recPerPage = _noOfRecordPerPage;
-           int pageno = _pageno;
-
-           int pageCount = Convert.ToInt32(Math.Ceiling(Convert.ToDecimal(totalCount) / recPerPage));
+           int pageCount = Convert.ToInt32(Math.Ceiling(Convert.ToDecimal(_totalCount) / _noOfRecordPerPage));
            List<string> links = new List<string>();
           
 
@@ -254,7 +249,7 @@ namespace _m
            }
            else
            {
-               if (_pageno == pageno && _pageno != 1)
+               if (_pageno != 1)
                {
                 links.Add("previous:" + (_pageno - 1).ToString());
                }

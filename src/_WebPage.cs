@@ -72,7 +72,7 @@ namespace _m {
 
                 webResponse.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (webResponse != null)
                     webResponse.Close();
@@ -110,7 +110,7 @@ namespace _m {
 
                 email_Message.IsBodyHtml = true;
                 email_Message.Priority = System.Net.Mail.MailPriority.Normal;
-                email_Message.Subject = Convert.ToString(sSubject);
+                email_Message.Subject = sSubject;
                 email_Message.Body = sMailContent;
 
                 // Mail goes through a local SMTP server. Success returns the caller's message, and
@@ -153,7 +153,7 @@ namespace _m {
 
                 email_Message.IsBodyHtml = true;
                 email_Message.Priority = System.Net.Mail.MailPriority.Normal;
-                email_Message.Subject = Convert.ToString(sSubject);
+                email_Message.Subject = sSubject;
                 email_Message.Body = sMessageContent;
 
                 System.Net.Mail.SmtpClient MailClient = new System.Net.Mail.SmtpClient("localhost");
@@ -177,8 +177,7 @@ namespace _m {
 
         public static System.Drawing.Bitmap GetPageImage(string fullurl, int pagewidth, int pageheight, int imgwidth, int imgheight)
         {
-            System.Drawing.Bitmap _Image = WebsiteThumbnail.WebsiteThumbnailImageGenerator.GetWebSiteThumbnail(fullurl, pagewidth, pageheight, imgwidth, imgheight);
-            return _Image;
+            return WebsiteThumbnail.WebsiteThumbnailImageGenerator.GetWebSiteThumbnail(fullurl, pagewidth, pageheight, imgwidth, imgheight);
         }
 
         #endregion
@@ -277,7 +276,7 @@ namespace _m {
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -294,7 +293,7 @@ namespace _m {
             {
                 XDocument xmlDocument = XDocument.Parse(xmldata);
                 // The root must be "items". A missing root throws, and that also ends in 0 pages.
-                int totalrecords = (from node in xmlDocument.Element("items").Elements("item") select node).Count();
+                int totalrecords = xmlDocument.Element("items").Elements("item").Count();
                 if (totalrecords > 0)
                     totalpages = Convert.ToInt32(Math.Ceiling(Convert.ToDecimal(totalrecords) / resultperpage));
                 else
@@ -303,7 +302,7 @@ namespace _m {
             catch (Exception ex)
             {
                 // The parse error is written straight into the current response body.
-                HttpContext.Current.Response.Write(ex.Message.ToString());
+                HttpContext.Current.Response.Write(ex.Message);
                 totalpages = 0;
             }
             return totalpages;
@@ -352,7 +351,7 @@ namespace _m {
                     // The bundle name depends on whether the browser is reported as IE, and the
                     // app version is added so a new release gets a new URL despite the one-year
                     // cache.
-                    filepath = "csspack/web-i_v=" + _a._Config.AppVersion; ;
+                    filepath = "csspack/web-i_v=" + _a._Config.AppVersion;
                     break;
                 default:
                     filepath = "csspack/web-c_v=" + _a._Config.AppVersion;
@@ -368,7 +367,7 @@ namespace _m {
             switch (browser.Browser)
             {
                 case "IE":
-                    filepath = "jspack/web-i_v=" + _a._Config.AppVersion; ;
+                    filepath = "jspack/web-i_v=" + _a._Config.AppVersion;
                     break;
                 default:
                     filepath = "jspack/web-c_v=" + _a._Config.AppVersion;
@@ -389,7 +388,7 @@ namespace _m {
             switch (browser.Browser)
             {
                 case "IE":
-                    filepath = "/csspack/aweb-i_v=" + _a._Config.AppVersion; ;
+                    filepath = "/csspack/aweb-i_v=" + _a._Config.AppVersion;
                     break;
                 default:
                     filepath = "/csspack/aweb-c_v=" + _a._Config.AppVersion;
@@ -405,7 +404,7 @@ namespace _m {
             switch (browser.Browser)
             {
                 case "IE":
-                    filepath = "/jspack/aweb-i_v=" + _a._Config.AppVersion; ;
+                    filepath = "/jspack/aweb-i_v=" + _a._Config.AppVersion;
                     break;
                 default:
                     filepath = "/jspack/aweb-c_v=" + _a._Config.AppVersion;
@@ -450,19 +449,19 @@ namespace _m {
                         if (_title is XmlCDataSection)
                         {
                             XmlCDataSection _cdata = _title as XmlCDataSection;
-                            titletag = _cdata.Value.ToString();
+                            titletag = _cdata.Value;
                         }
                         XmlNode _keyword = node["keywords"].ChildNodes[0];
                         if (_keyword is XmlCDataSection)
                         {
                             XmlCDataSection _cdata = _keyword as XmlCDataSection;
-                            keywordstag = _cdata.Value.ToString();
+                            keywordstag = _cdata.Value;
                         }
                         XmlNode _description = node["description"].ChildNodes[0];
                         if (_description is XmlCDataSection)
                         {
                             XmlCDataSection _cdata = _description as XmlCDataSection;
-                            descriptionstag = _cdata.Value.ToString();
+                            descriptionstag = _cdata.Value;
                         }
 
                         //assign has html tag
@@ -514,7 +513,7 @@ namespace _m {
                 // false.
                 if (_useragent.Contains("BlackBerry") || _useragent.Contains("iPhone") ||
                     _useragent.Contains("Android") || _useragent.Contains("Nokia") ||
-                     System.Web.HttpContext.Current.Request.Browser.IsMobileDevice == true)
+                     System.Web.HttpContext.Current.Request.Browser.IsMobileDevice)
                 {
                     return true;
                 }
@@ -523,7 +522,7 @@ namespace _m {
                     return false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -555,7 +554,7 @@ namespace _m {
             string absoluteUrl = uri.Scheme + Uri.SchemeDelimiter + uri.Host + ":" + uri.Port;
             // Removes the 404 handler prefix that IIS adds when it forwards a missing path,
             // leaving the original path.
-            return url.ToString().Replace("/404.aspx?404;", "").Replace(absoluteUrl, "");
+            return url.Replace("/404.aspx?404;", "").Replace(absoluteUrl, "");
         }
         public static bool IsNotAppFile(string[] Escapes, string url)
         {
@@ -605,7 +604,7 @@ namespace _m {
             // uses such as background-image stay as links.
             MatchCollection matches = Regex.Matches(_strfiledata, "background:url\\((.*?)\\)");
 
-            string tmpimageurl = ""; ;
+            string tmpimageurl = "";
             foreach (Match match1 in matches)
             {
                 // The URL is lower-cased and its quotes are removed before it is mapped. On a
@@ -646,7 +645,7 @@ namespace _m {
             }
 
             StringBuilder filecontent = new StringBuilder();
-            string path = "", content = "";
+            string content = "";
             Byte[] _buffer;
             Stream _outputStream;
             GZipStream myGZipStream;
@@ -664,8 +663,7 @@ namespace _m {
                     case "i":
                         foreach (string file in _filepaths)
                         {
-                            path = file;
-                            content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(path));
+                            content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(file));
                             // Newlines and tabs are stripped from each file before joining. Any //
                             // comment in a file would then run into the next rule.
                             content = content.Replace(Environment.NewLine, "").Replace("\t", "");
@@ -676,8 +674,7 @@ namespace _m {
                     default:
                         foreach (string file in _filepaths)
                         {
-                            path = file;
-                            content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(path));
+                            content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(file));
                             // For agents other than "i", background images are inlined as data
                             // URIs. The "i" branch above keeps plain image URLs.
                             content = GetDataImageCss(content);
@@ -740,7 +737,7 @@ namespace _m {
                     break;
             }
             StringBuilder filecontent = new StringBuilder();
-            string path = "", content = "";
+            string content = "";
             Byte[] _buffer;
             Stream _outputStream;
             GZipStream myGZipStream;
@@ -749,8 +746,7 @@ namespace _m {
                 case "i":
                     foreach (string file in _filepaths)
                     {
-                        path = file;
-                        content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(path));
+                        content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(file));
                         // This list also strips a bare "\n", so files saved with Unix line endings
                         // are flattened too, unlike the site bundle.
                         content = content.Replace(Environment.NewLine, "").Replace("\t", "").Replace("\n", "");
@@ -761,8 +757,7 @@ namespace _m {
                 default:
                     foreach (string file in _filepaths)
                     {
-                        path = file;
-                        content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(path));
+                        content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(file));
                         content = GetDataImageCss(content);
                         content = content.Replace(Environment.NewLine, "").Replace("\t", "").Replace("\n", "");
                         filecontent.Append(content);
@@ -823,7 +818,7 @@ namespace _m {
                     break;
             }
             StringBuilder filecontent = new StringBuilder();
-            string path = "", content = "";
+            string content = "";
             Byte[] _buffer;
             Stream _outputStream;
             GZipStream myGZipStream;
@@ -831,8 +826,7 @@ namespace _m {
             // another must come after it.
             foreach (string file in _filepaths)
             {
-                path = file;
-                content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(path));
+                content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(file));
                 filecontent.Append(content);
             }
 
@@ -883,17 +877,16 @@ namespace _m {
                     break;
             }
             StringBuilder filecontent = new StringBuilder();
-            string path = "", content = "";
+            string content = "";
             Byte[] _buffer;
             Stream _outputStream;
             GZipStream myGZipStream;
             foreach (string file in _filepaths)
             {
-                path = file;
                 // A newline is added after each admin script so a file that ends without a
                 // semicolon or with a line comment does not run into the next one. BindJs joins
                 // its files with nothing in between.
-                content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(path)) + Environment.NewLine;
+                content = System.IO.File.ReadAllText(System.Web.HttpContext.Current.Server.MapPath(file)) + Environment.NewLine;
                 filecontent.Append(content);
             }
 
@@ -964,10 +957,10 @@ namespace _m {
                     XDocument xmlDocument = XDocument.Parse(xmldata);
                     // Returns the pageupdatedate text under the "items" root. Empty input or any
                     // parse failure gives an empty string.
-                    lastmodified = xmlDocument.Element("items").Element("pageupdatedate").Value.ToString();
+                    lastmodified = xmlDocument.Element("items").Element("pageupdatedate").Value;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
