@@ -575,8 +575,8 @@ namespace _m {
         {
             if (fullpath)
             {
-                // The MIME subtype is taken from the file extension, so ".jpg" gives image/jpg. A
-                // relative path is mapped from the site root first.
+                // The MIME subtype is taken from the file extension, so ".jpg" gives image/jpg.
+                // Without fullpath, the path is mapped from the site root first.
                 return "data:image/" + Path.GetExtension(imgFile).Replace(".", "")
                        + ";base64," + Convert.ToBase64String(File.ReadAllBytes(imgFile));
             }
